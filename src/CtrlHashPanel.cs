@@ -205,16 +205,11 @@ namespace PELDEBEX.Client.Entity
                     m_panels.Add(m_currLeftPanel);
                 }
 
-                // The right panel is also taken out of the splitter and cached. Its contents
-                // depend on the left selection, which is about to be lost.
+                // The right panel is also let go and cached. Its contents depend on the left
+                // selection, which is about to be lost; the next LoadRightPanel builds it again.
                 if (m_currRightPanel != null)
                 {
-                    if (((Control)m_currRightPanel).Focused)
-                    {
-                        m_splitter.Panel2.Focus();
-                    }
-                    m_splitter.Panel2.Controls.Remove((Control)m_currRightPanel);
-                    m_panels.Add(m_currRightPanel);
+                    ReleaseRightPanel();
                 }
 
                 m_currLeftPanel = (ISinglePanel)GetPanel(type);
@@ -254,24 +249,9 @@ namespace PELDEBEX.Client.Entity
                 {
                     return;
                 }
-                //Remove handlers
                 if (m_currRightPanel != null)
                 {
-                    m_currRightPanel.SelectedEntitiesChanged -= _RightPanelSelectedItemsChanged;
-                    m_currRightPanel.CheckedEntitiesChangedEvent -= _RightCheckedEntitiesChanged;
-                    m_currRightPanel.DoubleClickEntity -= _RightDoubleEntityClicked;
-                    m_currRightPanel.PanelReceiveFocus -= _RightPanelReceiveFocus;
-                    // ItemStateChanged shares one handler with the left panel.
-                    // _PanelItemStateChanged tells the two panels apart by sender.
-                    m_currRightPanel.ItemStateChanged -= _PanelItemStateChanged;
-
-                    if (((Control)m_currRightPanel).Focused)
-                    {
-                        m_splitter.Panel2.Focus();
-                    }
-
-                    m_splitter.Panel2.Controls.Remove((Control)m_currRightPanel);
-                    m_panels.Add(m_currRightPanel);
+                    ReleaseRightPanel();
                 }
 
                 m_currRightPanel = (ISinglePanel)GetPanel(type);
@@ -298,6 +278,31 @@ namespace PELDEBEX.Client.Entity
             {
                 ResumeLayout(true);
             }
+        }
+
+        /// <summary>
+        /// This takes the right panel out of the splitter into the cache with its handlers
+        /// removed, so that it is no longer the current right panel.
+        /// </summary>
+        private void ReleaseRightPanel()
+        {
+            //Remove handlers
+            m_currRightPanel.SelectedEntitiesChanged -= _RightPanelSelectedItemsChanged;
+            m_currRightPanel.CheckedEntitiesChangedEvent -= _RightCheckedEntitiesChanged;
+            m_currRightPanel.DoubleClickEntity -= _RightDoubleEntityClicked;
+            m_currRightPanel.PanelReceiveFocus -= _RightPanelReceiveFocus;
+            // ItemStateChanged shares one handler with the left panel.
+            // _PanelItemStateChanged tells the two panels apart by sender.
+            m_currRightPanel.ItemStateChanged -= _PanelItemStateChanged;
+
+            if (((Control)m_currRightPanel).Focused)
+            {
+                m_splitter.Panel2.Focus();
+            }
+
+            m_splitter.Panel2.Controls.Remove((Control)m_currRightPanel);
+            m_panels.Add(m_currRightPanel);
+            m_currRightPanel = null;
         }
         #endregion
 
