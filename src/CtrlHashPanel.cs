@@ -235,8 +235,8 @@ namespace PELDEBEX.Client.Entity
 
         /// <summary>
         /// The right panel shows records related to the single left selection. It is rebuilt only
-        /// when either the type or the relation changes. The same type with a different relation
-        /// still reloads.
+        /// when either the type or the relation changes, or after LoadLeftPanel has let it go. The
+        /// same type with a different relation still reloads.
         /// </summary>
         protected void LoadRightPanel(EntityType type, EntityRelationType parentRelation)
         {
