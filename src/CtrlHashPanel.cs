@@ -97,6 +97,21 @@ namespace PELDEBEX.Client.Entity
 
         }
 
+        /// <summary>
+        /// Cached panels are outside the control tree, so they are disposed here with the control.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                foreach (var panel in m_panels)
+                {
+                    ((Control)panel).Dispose();
+                }
+            }
+            base.Dispose(disposing);
+        }
+
         #endregion
 
         protected CtrlHashPanel(ITabPanel parent)
@@ -211,6 +226,9 @@ namespace PELDEBEX.Client.Entity
                 {
                     ReleaseRightPanel();
                 }
+                // Neither list that was let go stays active; the new lists take that role as in
+                // a fresh control.
+                m_selectedHandlerPanel = null;
 
                 m_currLeftPanel = (ISinglePanel)GetPanel(type);
                 m_currLeftPanel.PanelLocation = PanelLocation.TopLeft;
@@ -282,10 +300,14 @@ namespace PELDEBEX.Client.Entity
 
         /// <summary>
         /// This takes the right panel out of the splitter into the cache with its handlers
-        /// removed, so that it is no longer the current right panel.
+        /// removed, so that it is no longer the current or the active panel.
         /// </summary>
         private void ReleaseRightPanel()
         {
+            if (m_selectedHandlerPanel == m_currRightPanel)
+            {
+                m_selectedHandlerPanel = null;
+            }
             //Remove handlers
             m_currRightPanel.SelectedEntitiesChanged -= _RightPanelSelectedItemsChanged;
             m_currRightPanel.CheckedEntitiesChangedEvent -= _RightCheckedEntitiesChanged;
@@ -362,7 +384,7 @@ namespace PELDEBEX.Client.Entity
                 return;
             }
             m_selectedHandlerPanel = (ISinglePanel)sender;
-            m_currRightPanel.SelectItems(null, contentType, null);
+            m_currRightPanel?.SelectItems(null, contentType, null);
 
             m_currLeftPanel.RaiseItemStateChanged();
             _PanelReceiveFocus?.Invoke(this, sourcePanel, entities, entity, contentType, null);

@@ -92,6 +92,8 @@ namespace PELDEBEX.Client.Entity {
                 if (components != null) {
                     components.Dispose();
                 }
+                // Pooled panels are outside the control tree, so base.Dispose does not reach them.
+                foreach (ISinglePanel panel in m_panelControlPool) ((Control)panel).Dispose();
             }
             base.Dispose(disposing);
         }
@@ -183,14 +185,23 @@ namespace PELDEBEX.Client.Entity {
                     // above, so a pooled panel raises nothing into this control.
                     this.m_panelControlPool.Add((ISinglePanel)m_ctrlLeft);
                 }
-                // The right panel is pooled but its handlers are left attached and m_ctrlRight
-                // still points to it. LoadRightPanel detaches them when it next replaces it.
+                // The right panel is pooled with its handlers detached and m_ctrlRight cleared, so
+                // the next LoadRightPanel builds it again.
                 if (m_ctrlRight != null) {
+                    ((ISinglePanel)this.m_ctrlRight).SelectedEntitiesChanged -= new MultiEntityEventHandler(this.ctrlRightPanel_SelectedEntitiesChanged);
+                    ((ISinglePanel)this.m_ctrlRight).DoubleClickEntity -= new MultiEntityEventHandler(this.ctrlRightPanel_DoubleClickEntity);
+                    ((ISinglePanel)this.m_ctrlRight).PanelReceiveFocus -= new MultiEntityEventHandler(this.ctrlRightPanel_PanelReceiveFocus);
+
+                    ((ISinglePanel)this.m_ctrlRight).ItemStateChanged -= new ItemStateEventHandler(this.ctrlHashPanel_ItemStateChanged);
+
                     if (m_ctrlRight.Focused) m_splitter.Panel2.Focus();
 
                     this.m_splitter.Panel2.Controls.Remove(this.m_ctrlRight);
                     this.m_panelControlPool.Add((ISinglePanel)m_ctrlRight);
+                    this.m_ctrlRight = null;
                 }
+                // Neither pooled panel stays the last focused one.
+                m_lastFocusedPanel = null;
 
                 this.m_ctrlLeft = CreateSinglePanel(type);
                 ((ISinglePanel)this.m_ctrlLeft).PanelLocation = PanelLocation.Left;
@@ -233,6 +244,7 @@ namespace PELDEBEX.Client.Entity {
                     ((ISinglePanel)this.m_ctrlRight).ItemStateChanged -= new ItemStateEventHandler(this.ctrlHashPanel_ItemStateChanged);
 
                     if (m_ctrlRight.Focused) m_splitter.Panel2.Focus();
+                    if (m_lastFocusedPanel == (ISinglePanel)m_ctrlRight) m_lastFocusedPanel = null;
 
                     this.m_splitter.Panel2.Controls.Remove(this.m_ctrlRight);
                     this.m_panelControlPool.Add((ISinglePanel)m_ctrlRight);
@@ -300,7 +312,7 @@ namespace PELDEBEX.Client.Entity {
 
             //when an item in the left list is clicked, neither list highlights its title, 
             //and the tree view of the right hand side should not be highlighted either
-            ((ISinglePanel)m_ctrlRight).SelectItems(null);
+            if (m_ctrlRight != null) ((ISinglePanel)m_ctrlRight).SelectItems(null);
 
             ((ISinglePanel)m_ctrlLeft).RaiseItemStateChanged();
 

@@ -71,6 +71,11 @@ namespace PELDEBEX.Client.Entity.Tests
             LoadRightPanel(right, EntityRelationType.Related);
         }
 
+        public void ShowLeft(EntityType left)
+        {
+            LoadLeftPanel(left);
+        }
+
         public void ShowRight(bool show)
         {
             ShowRightPanel(show);

@@ -99,6 +99,23 @@ namespace PELDEBEX.Client.Entity.Tests
             Assert.Same(splitter.Panel2, ((Control)Hash.RightPanel).Parent);
         }
 
+        [Fact]
+        public void LeftSwitch_LetsTheLeftListTakeFocusWithNoRightList_AndLeavesNoListActive()
+        {
+            Parent.Related(EntityType.Project, EntityRelationType.LeftList).Add(new TestEntity("P"));
+            Hash.ShowLeft(EntityType.Project);
+            Hash.LoadItems(Parent);
+            FocusOn(Hash.LeftPanel);
+            Assert.Null(Hash.RightPanel);
+            Assert.Equal("PanelReceiveFocus left: ", Heard[Heard.Count - 1]);
+
+            Hash.ShowLists(EntityType.Company, EntityType.Contact);
+            Hash.LoadItems(Parent);
+            Hash.ClickItem(A);
+            Assert.Equal("A", Selected(Hash.LeftPanel));
+            Assert.Equal("a1,a2", Shown(Hash.RightPanel));
+        }
+
         #endregion
 
         #region What the host hears and asks
