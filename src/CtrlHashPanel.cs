@@ -205,7 +205,7 @@ namespace PELDEBEX.Client.Entity
                 {
                     m_currLeftPanel.SelectedEntitiesChanged -= _PanelSelectedItemsChanged;
                     m_currLeftPanel.CheckedEntitiesChangedEvent -= _CheckedEntitiesChanged;
-                    m_currLeftPanel.DoubleClickEntity -= _DoubelEntityClicked;
+                    m_currLeftPanel.DoubleClickEntity -= _DoubleEntityClicked;
                     m_currLeftPanel.PanelReceiveFocus -= _LeftPanelReceiveFocus;
                     m_currLeftPanel.ItemStateChanged -= _PanelItemStateChanged;
 
@@ -235,10 +235,10 @@ namespace PELDEBEX.Client.Entity
                 ((Control)m_currLeftPanel).Dock = DockStyle.Fill;
                 m_splitter.Panel1.Controls.Add((Control)m_currLeftPanel);
 
-                //Add hanlders
+                //Add handlers
                 m_currLeftPanel.SelectedEntitiesChanged += _PanelSelectedItemsChanged;
                 m_currLeftPanel.CheckedEntitiesChangedEvent += _CheckedEntitiesChanged;
-                m_currLeftPanel.DoubleClickEntity += _DoubelEntityClicked;
+                m_currLeftPanel.DoubleClickEntity += _DoubleEntityClicked;
                 m_currLeftPanel.PanelReceiveFocus += _LeftPanelReceiveFocus;
                 m_currLeftPanel.ItemStateChanged += _PanelItemStateChanged;
                 // A new left panel starts with nothing selected, so the remembered selection is
@@ -355,7 +355,7 @@ namespace PELDEBEX.Client.Entity
             _SelectedEntitiesChanged?.Invoke(this, sourcePanel, entities, entity, contentType, item);
         }
 
-        private void _DoubelEntityClicked(object sender, ISinglePanel sourcePanel, IList<IEntityItem> entities,
+        private void _DoubleEntityClicked(object sender, ISinglePanel sourcePanel, IList<IEntityItem> entities,
             IEntityItem entity, ItemType contentType, Item item)
         {
             // The item argument is dropped on double-click; the host always receives null here.
