@@ -19,7 +19,7 @@ namespace PELDEBEX.Client.Entity
 
         private bool m_painted;
         private ISinglePanel m_selectedHandlerPanel;
-        private bool m_switchFlag;
+        private bool m_skipNextLeftFocus;
         private EntityRelationType _parentRelationType;
         private readonly ITabPanel m_Parent;
         private IEntityItem _currParent;
@@ -369,12 +369,12 @@ namespace PELDEBEX.Client.Entity
         private void _LeftPanelReceiveFocus(object sender, ISinglePanel sourcePanel, IList<IEntityItem> entities,
             IEntityItem entity, ItemType contentType, Item item)
         {
-            // m_switchFlag is set by a double-click in the right panel. The next left focus event
-            // that follows it is swallowed once, so it does not clear the right selection or take
-            // over the active panel.
-            if (m_switchFlag)
+            // m_skipNextLeftFocus is set by a double-click in the right panel. The next left focus
+            // event that follows it is swallowed once, so it does not clear the right selection or
+            // take over the active panel.
+            if (m_skipNextLeftFocus)
             {
-                m_switchFlag = false;
+                m_skipNextLeftFocus = false;
                 return;
             }
             // Focus returning to the panel that is already active changes nothing and is not
@@ -415,7 +415,7 @@ namespace PELDEBEX.Client.Entity
         {
             // The flag must be set before the host is notified, because handling JumpToEntity or
             // DoubleClickEntity can move focus back to the left panel.
-            m_switchFlag = true;
+            m_skipNextLeftFocus = true;
             _JumpToEntity?.Invoke(this, sourcePanel, entities, entity, contentType, null);
             _DoubleClickEntity?.Invoke(this, sourcePanel, entities, entity, contentType, null);
         }
