@@ -12,24 +12,24 @@ namespace PELDEBEX.Client.Entity {
     public class ctrlHashPanel : UserControl, IMultiPanel {
         private EventHandler m_fullyPainted;
         public event EventHandler FullyPainted {
-            add { EventHandler ho; EventHandler hn;
-                ho = m_fullyPainted;
+            add { EventHandler currentHandler; EventHandler previousHandler;
+                currentHandler = m_fullyPainted;
                 do {
-                    hn = ho;
+                    previousHandler = currentHandler;
                     // Lock-free add: delegates are immutable, so the combined delegate is swapped
                     // in only if the field still holds the one read; if another thread changed it
                     // meanwhile, the loop retries with the new value.
-                    ho = System.Threading.Interlocked.CompareExchange(ref m_fullyPainted, hn + value, hn);
-                } while (ho != hn);
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref m_fullyPainted, previousHandler + value, previousHandler);
+                } while (currentHandler != previousHandler);
             }
-            remove { EventHandler ho; EventHandler hn;
-                ho = m_fullyPainted;
+            remove { EventHandler currentHandler; EventHandler previousHandler;
+                currentHandler = m_fullyPainted;
                 do {
-                    hn = ho;
+                    previousHandler = currentHandler;
                     // Same compare-and-swap loop as add, so a concurrent add and remove cannot
                     // lose each other's handler.
-                    ho = System.Threading.Interlocked.CompareExchange(ref m_fullyPainted, hn - value, hn);
-                } while (ho != hn);
+                    currentHandler = System.Threading.Interlocked.CompareExchange(ref m_fullyPainted, previousHandler - value, previousHandler);
+                } while (currentHandler != previousHandler);
             }
         }
         protected override void WndProc(ref Message m) {
