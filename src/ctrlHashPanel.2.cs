@@ -384,7 +384,7 @@ namespace PELDEBEX.Client.Entity {
             if (panel == null) return false;
             if (!m_parentPanel.ifVisible(this)) return false;
 
-            return (m_lastFocusedPanel == panel) ? true : false;
+            return m_lastFocusedPanel == panel;
         }
 
         /// <summary>
